@@ -318,7 +318,7 @@ namespace RelatorioDeVendas
                 // the stamper is done with the bytes.
                 var bytes = File.ReadAllBytes(strArquivo);
 
-                var fonteBase = FontFactory.GetFont("Arial", 12, Font.NORMAL, BaseColor.BLACK);
+                var fonteBase = FontFactory.GetFont("Arial", 12, Font.NORMAL, BaseColor.Black);
 
                 using (var ms = new MemoryStream())
                 {
@@ -622,7 +622,7 @@ namespace RelatorioDeVendas
             {
                 var bytes = File.ReadAllBytes(strArquivo);
 
-                var fonteBase = FontFactory.GetFont("Arial", 12, Font.NORMAL, BaseColor.BLACK);
+                var fonteBase = FontFactory.GetFont("Arial", 12, Font.NORMAL, BaseColor.Black);
 
                 using (var ms = new MemoryStream())
                 {

@@ -183,7 +183,8 @@ namespace RelatorioDeVendas
             {
                 string AbreviaturaDaEmpresa = RetornaAbreviaturaDaEmpresa(dllConexao.Ambiente.ObterInstancia().Empresa);
 
-                if (File.Exists(@"C:\Torvelia\Relatorios\Logo" + "_" + AbreviaturaDaEmpresa + ".png"))
+                // File.Exists gets '/' (Windows takes it too): under Mono it ignores MONO_IOMAP.
+                if (File.Exists(@"C:/Torvelia/Relatorios/Logo" + "_" + AbreviaturaDaEmpresa + ".png"))
                     SemImage = @"C:\Torvelia\Relatorios\Logo" + "_" + AbreviaturaDaEmpresa + ".png";
                 else
                 {                    
@@ -195,7 +196,7 @@ namespace RelatorioDeVendas
                     }
                     else
                     {
-                        if (!File.Exists(@"C:\Torvelia\Relatorios\Logo_" + dllConexao.Ambiente.ObterInstancia().Empresa + ".png"))
+                        if (!File.Exists(@"C:/Torvelia/Relatorios/Logo_" + dllConexao.Ambiente.ObterInstancia().Empresa + ".png"))
                             SemImage = @"C:\Torvelia\Relatorios\Logo.png";
                         else
                             SemImage = @"C:\Torvelia\Relatorios\Logo_" + dllConexao.Ambiente.ObterInstancia().Empresa + ".png";
