@@ -97,16 +97,14 @@ namespace RelatorioDeVendas
         internal void txtVendedor_Leave(object sender, EventArgs e)
         {
             DataRow objRowVendedor = null;
-            if (RetornaCodigo(txtVendedor) > 0)
-                objRelatorioDeVendasDB.RetornaroVendedorPorCodigo(RetornaCodigo(txtVendedor), ref objRowVendedor);
+            objRelatorioDeVendasDB.RetornaroVendedorPorCodigo(RetornaCodigo(txtVendedor), ref objRowVendedor);
             lblNomeVendedor.Text = objRowVendedor == null ? "" : objRowVendedor["ven_nome_VC"].ToString();
         }
 
         internal void txtCliente_Leave(object sender, EventArgs e)
         {
             DataRow objRowCliente = null;
-            if (RetornaCodigo(txtCliente) > 0)
-                objRelatorioDeVendasDB.RetornarClientePorCodigo(RetornaCodigo(txtCliente), ref objRowCliente);
+            objRelatorioDeVendasDB.RetornarClientePorCodigo(RetornaCodigo(txtCliente), ref objRowCliente);
             lblNomeCliente.Text = objRowCliente == null ? "" : objRowCliente["cli_nome_VC"].ToString();
         }
 

@@ -36,13 +36,13 @@ namespace RelatorioDeVendas.Tests
             objTela.chkLojaFisica.Checked = false;
             objTela.chkEcommerce.Checked = false;
             Assert.Equal(new[] { "PED101" }, RetornaVendas());
+            Assert.Equal(new[] { "2026-12-01" }, objTela.RetornaDadosDoRelatorio(true).Rows.Cast<DataRow>().Select(r => r["DataFinalizacao"].ToString()).ToArray());
             objTela.chkTelevendas.Checked = false;
             objTela.chkEcommerce.Checked = true;
             Assert.Equal(new[] { "ECO102" }, RetornaVendas());
             objTela.chkEcommerce.Checked = false;
             objTela.chkLojaFisica.Checked = true;
             Assert.Equal(new[] { "PDV201", "PDV205" }, RetornaVendas());
-            Assert.Equal(new[] { "2026-12-02" }, objTela.RetornaDadosDoRelatorio(true).Rows.Cast<DataRow>().Select(r => r["DataFinalizacao"].ToString()).ToArray());
             objTela.chkTelevendas.Checked = true;
             objTela.chkEcommerce.Checked = true;
 

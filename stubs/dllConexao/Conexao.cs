@@ -21,8 +21,6 @@ namespace dllConexao
 
         public void ExecutarQuery(string pQuery, ref DataTable pDT)
         {
-            if (pDT == null)
-                pDT = new DataTable();
             using (MySqlConnection objConexao = new MySqlConnection(strConexao))
             using (MySqlDataAdapter objAdaptador = new MySqlDataAdapter(pQuery, objConexao))
             {
