@@ -27,7 +27,7 @@ namespace RelatorioDeVendas
             // FileStream does not create folders, so this directory must already exist or opening
             // the file throws.
             string caminho = @"C:\Torvelia\Relatorios\";
-            string strDiretorioPastaBin = new DirectoryInfo(Environment.CurrentDirectory).Parent.Parent.FullName;
+            string strDiretorioPastaBin = new DirectoryInfo(Environment.CurrentDirectory).Parent?.Parent?.FullName;
             // Cria Arquivo PDF
             string strArquivo = caminho + "RV_" + new Random().Next(9999).ToString() + ".PDF";
             // ==============================
@@ -360,7 +360,7 @@ namespace RelatorioDeVendas
         {
             Image img;
             string caminho = @"C:\Torvelia\Relatorios\";
-            string strDiretorioPastaBin = new DirectoryInfo(Environment.CurrentDirectory).Parent.Parent.FullName;
+            string strDiretorioPastaBin = new DirectoryInfo(Environment.CurrentDirectory).Parent?.Parent?.FullName;
             // Cria Arquivo PDF
             string strArquivo = caminho + "RVD_" + new Random().Next(9999).ToString() + ".PDF";
             // ==============================
@@ -505,11 +505,8 @@ namespace RelatorioDeVendas
 
                     foreach (DataRow dr in DT.Rows)
                     {
-                        // Keeps the first 10 characters of the culture's date-time text, for
-                        // example "dd/MM/yyyy" out of "dd/MM/yyyy HH:mm:ss". This assumes the date
-                        // part is 10 characters long. A shorter full string throws
-                        // ArgumentOutOfRangeException.
-                        tabelaTituloColunasVendas.AddCell(new PdfPCell(new Paragraph(DateTime.Parse(dr["DataFinalizacao"].ToString()).ToString().Substring(0, 10), fonte08Normal)));
+                        // Shows only the date, in the current culture's short date format.
+                        tabelaTituloColunasVendas.AddCell(new PdfPCell(new Paragraph(DateTime.Parse(dr["DataFinalizacao"].ToString()).ToShortDateString(), fonte08Normal)));
 
                         PdfPCell ValorProduto = new PdfPCell(new Paragraph(double.Parse(dr["ValorProduto"].ToString()).ToString("C"), fonte08Normal));
                         ValorProduto.HorizontalAlignment = Element.ALIGN_RIGHT;

@@ -137,6 +137,8 @@ namespace RelatorioDeVendas
 
                 if (OrigensSelecionadas != "")
                     OrigensSelecionadas = OrigensSelecionadas.Substring(0, OrigensSelecionadas.Length - 1);
+                else
+                    OrigensSelecionadas = "''";
 
                 Query += " WHERE Origem IN ( " + OrigensSelecionadas + " )";
             }
@@ -191,13 +193,13 @@ namespace RelatorioDeVendas
                     if (dllConexao.Ambiente.ObterInstancia().Empresa == 1)
                     {
                         SemImage = @"C:\Torvelia\Relatorios\Logo.png";
-                        if (!File.Exists(SemImage))
-                            SemImage = @"C:\Torvelia\Relatorios\Logo.png";
+                        if (!File.Exists(@"C:/Torvelia/Relatorios/Logo.png"))
+                            SemImage = "";
                     }
                     else
                     {
                         if (!File.Exists(@"C:/Torvelia/Relatorios/Logo_" + dllConexao.Ambiente.ObterInstancia().Empresa + ".png"))
-                            SemImage = @"C:\Torvelia\Relatorios\Logo.png";
+                            SemImage = File.Exists(@"C:/Torvelia/Relatorios/Logo.png") ? @"C:\Torvelia\Relatorios\Logo.png" : "";
                         else
                             SemImage = @"C:\Torvelia\Relatorios\Logo_" + dllConexao.Ambiente.ObterInstancia().Empresa + ".png";
                     }
@@ -228,7 +230,7 @@ namespace RelatorioDeVendas
         {
             string Query = "  " +
                             " SELECT Emp,Origem,Venda,SUM(ValorVenda - Devolucao) AS ValorVenda, " +
-                            "  SUM(ST) AS ST, SUM(OutrasDespesas) AS OutrasDespesas,SUM(valorFrete) AS ValorFrete, SUM(ValorDesconto) AS ValorDesconto, SUM(ValorProduto) AS ValorProduto, DataFinalizacao,NFe,Custo, SUM(Credito) AS Credito,  SUM(Devolucao) As Devolucao " +
+                            "  SUM(ST) AS ST, SUM(OutrasDespesas) AS OutrasDespesas,SUM(valorFrete) AS ValorFrete, SUM(ValorDesconto) AS ValorDesconto, SUM(ValorProduto) AS ValorProduto, DataFinalizacao,NFe,SUM(Custo) AS Custo, SUM(Credito) AS Credito,  SUM(Devolucao) As Devolucao " +
                             " FROM ( " +
                             "  SELECT " +
                             "  ped_empresa_IN AS Emp, " +
@@ -242,9 +244,9 @@ namespace RelatorioDeVendas
                             "  SUM(ped_valortotalprodutos_DB) AS ValorProduto, " +
                             "  MID(ped_datafinalizacao_DT,1,10) AS DataFinalizacao, " +
                             "  IF(ISNULL(ped_numeronotafiscal_IN), 0, ped_numeronotafiscal_IN) AS NFe, "  +
-                            "  if(isnull(ped_custo_DB),0,ped_custo_DB) AS Custo, " +
+                            "  SUM(if(isnull(ped_custo_DB),0,ped_custo_DB)) AS Custo, " +
                             "  SUM(if(isnull(ped_creditousado_DB),0,ped_creditousado_DB)) AS Credito, " +
-                            "  IF(ISNULL(ped_totaldevolvido_DB), 0, ped_totaldevolvido_DB) AS Devolucao " +
+                            "  SUM(IF(ISNULL(ped_totaldevolvido_DB), 0, ped_totaldevolvido_DB)) AS Devolucao " +
                             " FROM pedido AS P " +
                             " INNER JOIN cliente ON cli_codigo_IN = ped_cliente_IN " +
                             " LEFT JOIN vendedor ON ven_codigo_IN = ped_vendedor_IN " +
@@ -277,9 +279,9 @@ namespace RelatorioDeVendas
                             "  SUM(ped_valortotalprodutos_DB) AS ValorProduto, " +
                             "  MID(ped_datafinalizacao_DT,1,10) AS DataFinalizacao, " +
                             "  IF(ISNULL(ped_numeronotafiscal_IN), 0, ped_numeronotafiscal_IN) AS NFe, " +
-                            "  if(isnull(ped_custo_DB),0,ped_custo_DB) AS Custo, " +
+                            "  SUM(if(isnull(ped_custo_DB),0,ped_custo_DB)) AS Custo, " +
                             "  SUM(if(isnull(ped_creditousado_DB),0,ped_creditousado_DB)) AS Credito, " +
-                            "  IF(ISNULL(ped_totaldevolvido_DB), 0, ped_totaldevolvido_DB) AS Devolucao " +
+                            "  SUM(IF(ISNULL(ped_totaldevolvido_DB), 0, ped_totaldevolvido_DB)) AS Devolucao " +
                             " FROM pedido AS P" +
                             " INNER JOIN cliente ON cli_codigo_IN = ped_cliente_IN " +
                             " LEFT JOIN vendedor ON ven_codigo_IN = ped_vendedor_IN " +
@@ -316,7 +318,7 @@ namespace RelatorioDeVendas
                         "  ved_numeronfce_IN AS NFe, " +
                         "  0 AS Custo, " +
                         "  SUM(ved_valorcredito_DB) AS Credito, " +
-                        "  IF(ISNULL(ved_totaldevolvido_DB), 0, ved_totaldevolvido_DB) AS Devolucao " +
+                        "  SUM(IF(ISNULL(ved_totaldevolvido_DB), 0, ved_totaldevolvido_DB)) AS Devolucao " +
                         " FROM vendabalcao " +
                         " WHERE IF(" + pFiltroData.ToString().ToUpper() + " = TRUE, MID(ved_datainclusao_DT,1,10) BETWEEN '" + pDaData.ToString("yyyy-MM-dd") + "' AND '" + pAteData.ToString("yyyy-MM-dd") + "',1 = 1 ) " +
                         " AND IF(ISNULL(ved_finalizada_BT), 0, ved_finalizada_BT) = 1 " +
@@ -353,6 +355,8 @@ namespace RelatorioDeVendas
 
                 if (OrigensSelecionadas != "")
                     OrigensSelecionadas = OrigensSelecionadas.Substring(0, OrigensSelecionadas.Length - 1);
+                else
+                    OrigensSelecionadas = "''";
 
                 Query += " WHERE Origem IN ( " + OrigensSelecionadas + " )";
 

@@ -56,8 +56,8 @@ namespace RelatorioDeVendas.Tests
 
             Assert.Equal("1/1", Paginas.Single().Trim().Split('\n').Last().Trim());
             Assert.Contains("RELATÓRIO DE VENDAS DIÁRIAS", Paginas[0]);
-            Assert.Contains(new DateTime(2026, 12, 2).ToString().Substring(0, 10), Paginas[0]);
-            Assert.Contains(new DateTime(2026, 12, 1).ToString().Substring(0, 10), Paginas[0]);
+            Assert.Contains(new DateTime(2026, 12, 2).ToShortDateString(), Paginas[0]);
+            Assert.Contains(new DateTime(2026, 12, 1).ToShortDateString(), Paginas[0]);
             Assert.Contains(265.0.ToString("C"), Paginas[0]);
             Assert.Contains((265.0 + 95).ToString("C"), Paginas[0]);
         }
@@ -73,6 +73,25 @@ namespace RelatorioDeVendas.Tests
                 Assert.Contains("Devolvido", strPagina);
                 Assert.Contains("Totais:", strPagina);
                 Assert.Equal(8, strPagina.Split(new[] { 0.0.ToString("C") }, StringSplitOptions.None).Length - 1);
+            }
+        }
+
+        [Fact]
+        public void Relatorios_GeradosDeUmaPastaLogoAbaixoDaRaiz()
+        {
+            string strPastaAnterior = Environment.CurrentDirectory;
+            Directory.CreateDirectory("/tmp/" + BancoDeTeste.strPastaRelatorios);
+            File.Copy(BancoDeTeste.strPastaRelatorios + "Logo.png", "/tmp/" + BancoDeTeste.strPastaRelatorios + "Logo.png", true);
+            Environment.CurrentDirectory = "/tmp";
+            try
+            {
+                Assert.Contains("Totais:", BancoDeTeste.GerarELerPdf(() => objRelatorioDeVendasPDF.GerarRelatorioDeVendas(RetornaVendas(false, new DateTime(2026, 12, 1))), "RV_")[0]);
+                Assert.Contains("Totais:", BancoDeTeste.GerarELerPdf(() => objRelatorioDeVendasPDF.GerarRelatorioDeVendasDiarias(RetornaVendas(true, new DateTime(2026, 12, 1))), "RVD_")[0]);
+            }
+            finally
+            {
+                Environment.CurrentDirectory = strPastaAnterior;
+                Directory.Delete("/tmp/C:", true);
             }
         }
 

@@ -35,14 +35,17 @@ namespace RelatorioDeVendas.Tests
         [Fact]
         public void RelatorioDeVendasDiarias_UmaLinhaPorDiaComAsSomasDoDia()
         {
+            BancoDeTeste.InserirPedido(107, "", new DateTime(2026, 12, 1, 18, 0, 0), 30, 0);
             DataTable DT = new DataTable();
             objRelatorioDeVendasDB.RetornaRelatorioDeVendasDiarias(ref DT, true, new DateTime(2026, 12, 1), new DateTime(2026, 12, 31), "", "", 0, 0, true, true, true, false);
 
             Assert.Equal(new[] { "2026-12-02", "2026-12-01" }, DT.Rows.Cast<DataRow>().Select(r => r["DataFinalizacao"].ToString()).ToArray());
-            // Day 2: ECO 102 (200 - 5 returned) plus PDV 201 and 205 (50 + 20).
-            Assert.Equal(new[] { 265.0, 95.0 }, DT.Rows.Cast<DataRow>().Select(r => Convert.ToDouble(r["ValorVenda"])).ToArray());
-            Assert.Equal(new[] { 210.0 + 55 + 25, 110.0 }, DT.Rows.Cast<DataRow>().Select(r => Convert.ToDouble(r["ValorProduto"])).ToArray());
-            Assert.Equal(new[] { 4.0 + 5 + 5, 4.0 }, DT.Rows.Cast<DataRow>().Select(r => Convert.ToDouble(r["ValorDesconto"])).ToArray());
+            // Day 2: ECO 102 (200 - 5 returned) plus PDV 201 and 205 (50 + 20). Day 1: PED 101 and 107 (100 + 30 - 2 x 5 returned).
+            Assert.Equal(new[] { 265.0, 120.0 }, DT.Rows.Cast<DataRow>().Select(r => Convert.ToDouble(r["ValorVenda"])).ToArray());
+            Assert.Equal(new[] { 210.0 + 55 + 25, 110.0 + 40 }, DT.Rows.Cast<DataRow>().Select(r => Convert.ToDouble(r["ValorProduto"])).ToArray());
+            Assert.Equal(new[] { 4.0 + 5 + 5, 4.0 + 4 }, DT.Rows.Cast<DataRow>().Select(r => Convert.ToDouble(r["ValorDesconto"])).ToArray());
+            Assert.Equal(new[] { 5.0, 5.0 + 5 }, DT.Rows.Cast<DataRow>().Select(r => Convert.ToDouble(r["Devolucao"])).ToArray());
+            Assert.Equal(new[] { 7.0, 7.0 + 7 }, DT.Rows.Cast<DataRow>().Select(r => Convert.ToDouble(r["Custo"])).ToArray());
         }
 
         [Fact]
