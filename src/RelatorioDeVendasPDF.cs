@@ -35,7 +35,7 @@ namespace RelatorioDeVendas
             Font fonte07Normal, fonte08Normal, fonte09Normal, fonte10Normal, fonte11Normal, fonte12Normal, fonte14Normal, FonteNegrito07, FonteNegrito09;
             fonte07Normal = FontFactory.GetFont("Arial", 7);
             fonte08Normal = FontFactory.GetFont("Arial", 8);
-            fonte09Normal = (FontFactory.GetFont("Arial", 9));
+            fonte09Normal = FontFactory.GetFont("Arial", 9);
             fonte10Normal = FontFactory.GetFont("Arial", 10);
             fonte11Normal = FontFactory.GetFont("Arial", 11);
             fonte12Normal = FontFactory.GetFont("Arial", 12);
@@ -102,7 +102,7 @@ namespace RelatorioDeVendas
                     doc.Open();
 
                     // Logo - TabelaBase
-                    img = Image.GetInstance((new RelatorioDeVendas_DB().RetornaDiretorioLogoEmpresa()));
+                    img = Image.GetInstance(new RelatorioDeVendas_DB().RetornaDiretorioLogoEmpresa());
 
                     // The logo is forced to 100 x 100 points whatever its aspect ratio, so
                     // non-square logos are stretched.
@@ -368,7 +368,7 @@ namespace RelatorioDeVendas
             Font fonte07Normal, fonte08Normal, fonte09Normal, fonte10Normal, fonte11Normal, fonte12Normal, fonte14Normal, FonteNegrito07, FonteNegrito09;
             fonte07Normal = FontFactory.GetFont("Arial", 7);
             fonte08Normal = FontFactory.GetFont("Arial", 8);
-            fonte09Normal = (FontFactory.GetFont("Arial", 9));
+            fonte09Normal = FontFactory.GetFont("Arial", 9);
             fonte10Normal = FontFactory.GetFont("Arial", 10);
             fonte11Normal = FontFactory.GetFont("Arial", 11);
             fonte12Normal = FontFactory.GetFont("Arial", 12);
@@ -427,7 +427,7 @@ namespace RelatorioDeVendas
                     doc.Open();
 
                     // Logo - TabelaBase
-                    img = Image.GetInstance((new RelatorioDeVendas_DB().RetornaDiretorioLogoEmpresa()));
+                    img = Image.GetInstance(new RelatorioDeVendas_DB().RetornaDiretorioLogoEmpresa());
 
                     img.ScaleAbsolute(100f, 100f);
                     PdfPTable tabelaImagem = new PdfPTable(1);

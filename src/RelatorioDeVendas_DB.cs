@@ -179,7 +179,7 @@ namespace RelatorioDeVendas
 
         public string RetornaDiretorioLogoEmpresa()
         {
-            string Retorno = @"C:\Torvelia\Relatorios\semimagem.png"; ;
+            string Retorno = @"C:\Torvelia\Relatorios\semimagem.png";
             string SemImage = "";
             try
             {
