@@ -180,34 +180,34 @@ namespace RelatorioDeVendas
         public string RetornaDiretorioLogoEmpresa()
         {
             string Retorno = @"C:\Torvelia\Relatorios\semimagem.png";
-            string SemImage = "";
+            string LogoDaEmpresa = "";
             try
             {
                 string AbreviaturaDaEmpresa = RetornaAbreviaturaDaEmpresa(dllConexao.Ambiente.ObterInstancia().Empresa);
 
                 // File.Exists gets '/' (Windows takes it too): under Mono it ignores MONO_IOMAP.
                 if (File.Exists(@"C:/Torvelia/Relatorios/Logo" + "_" + AbreviaturaDaEmpresa + ".png"))
-                    SemImage = @"C:\Torvelia\Relatorios\Logo" + "_" + AbreviaturaDaEmpresa + ".png";
+                    LogoDaEmpresa = @"C:\Torvelia\Relatorios\Logo" + "_" + AbreviaturaDaEmpresa + ".png";
                 else
                 {                    
                     if (dllConexao.Ambiente.ObterInstancia().Empresa == 1)
                     {
-                        SemImage = @"C:\Torvelia\Relatorios\Logo.png";
+                        LogoDaEmpresa = @"C:\Torvelia\Relatorios\Logo.png";
                         if (!File.Exists(@"C:/Torvelia/Relatorios/Logo.png"))
-                            SemImage = "";
+                            LogoDaEmpresa = "";
                     }
                     else
                     {
                         if (!File.Exists(@"C:/Torvelia/Relatorios/Logo_" + dllConexao.Ambiente.ObterInstancia().Empresa + ".png"))
-                            SemImage = File.Exists(@"C:/Torvelia/Relatorios/Logo.png") ? @"C:\Torvelia\Relatorios\Logo.png" : "";
+                            LogoDaEmpresa = File.Exists(@"C:/Torvelia/Relatorios/Logo.png") ? @"C:\Torvelia\Relatorios\Logo.png" : "";
                         else
-                            SemImage = @"C:\Torvelia\Relatorios\Logo_" + dllConexao.Ambiente.ObterInstancia().Empresa + ".png";
+                            LogoDaEmpresa = @"C:\Torvelia\Relatorios\Logo_" + dllConexao.Ambiente.ObterInstancia().Empresa + ".png";
                     }
                 }
-                if (SemImage == "")
+                if (LogoDaEmpresa == "")
                     return Retorno;
                 else
-                    return SemImage;
+                    return LogoDaEmpresa;
             }
             catch
             {
