@@ -51,8 +51,8 @@ namespace RelatorioDeVendas
             string Endereco = "";
             string site = "";
             string Insc_Estadual = "";
-            // The user name and date are read once here, so every page of the report shows the
-            // same user and timestamp.
+            // The user name and date are read once here, before the report is built, and show in
+            // the header on its first page.
             string nomeUsuario = Ambiente.ObterInstancia().NomeUsuario.ToString();
             string dataDoSistema = System.DateTime.Now.ToString();
             // Declara variáveis usadas no Relatório
